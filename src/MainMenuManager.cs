@@ -333,5 +333,10 @@ public class MainMenuManager : MonoBehaviour
 
     private void CheckIfInWeb()
     {
+        if (Application.platform == RuntimePlatform.WebGLPlayer)
+        {
+            Elements[(int)ButtonChoose.Exit].SetActive(false);
+            System.Array.Resize(ref Elements, (int)ButtonChoose.Exit);
+        }
     }
 }

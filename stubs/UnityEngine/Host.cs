@@ -33,10 +33,10 @@ namespace UnityEngine
         {
             foreach (var (field, value) in fields)
             {
-                Type type = target.GetType();
-                while (type.GetField(field, Members) == null)
-                    type = type.BaseType;
-                type.GetField(field, Members).SetValue(target, value);
+                FieldInfo info = null;
+                for (Type type = target.GetType(); info == null; type = type.BaseType)
+                    info = type.GetField(field, Members);
+                info.SetValue(target, value);
             }
             return target;
         }

@@ -98,9 +98,7 @@ namespace UnityEngine
             }
         }
 
-        internal static IEnumerable<BoxCollider> Boxes() => Components<BoxCollider>();
-
-        private static List<T> Components<T>() => Objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().ToList();
+        internal static List<T> Components<T>() => Objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().ToList();
 
         private static List<MonoBehaviour> Behaviours() => Components<MonoBehaviour>().Where(b => b.enabled).ToList();
 

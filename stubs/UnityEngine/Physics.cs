@@ -79,7 +79,7 @@ namespace UnityEngine
             hitInfo = default;
             direction = direction.normalized;
             float best = maxDistance;
-            foreach (BoxCollider box in Host.Boxes())
+            foreach (BoxCollider box in Host.Components<BoxCollider>())
             {
                 float near = 0, far = float.PositiveInfinity;
                 bool inside = true;

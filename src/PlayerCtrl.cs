@@ -266,7 +266,7 @@ public class PlayerCtrl : MonoBehaviour
             yield return null;
         }
         Time.timeScale = 1;
-        rb.AddForce(result, ForceMode.Impulse);
+        if (!Locked) { rb.AddForce(result, ForceMode.Impulse); }
 
         HoldingCoroutine = null;
     }

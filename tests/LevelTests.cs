@@ -224,7 +224,7 @@ public class LevelTests : Scene
     }
 
     [Fact]
-    public void ALockedPlayerStopsAndTakesNoHop()
+    public void ALockedPlayerStopsAndTakesNoHopOrAim()
     {
         Tap();
         player.LockPlayer(Vector3.zero);
@@ -236,5 +236,13 @@ public class LevelTests : Scene
         player.UnLockPlayer();
         Tap();
         Assert.Contains("sound SpringBoing", Output.ToString());
+        StandAt(40);
+        Host.Press(KeyCode.Space, true);
+        Wait(0.6f);
+        player.LockPlayer(Vector3.zero);
+        Wait(2 * Game.FrameTime);
+        Host.Press(KeyCode.Space, false);
+        Assert.Equal(1, Time.timeScale);
+        Assert.Equal(0, body.linearVelocity.z);
     }
 }

@@ -34,33 +34,32 @@ public class TrajectoryPredictor : MonoBehaviour
     {
         float mass = rb.mass;
         float drag = rb.linearDamping;
-        Vector3 vector = rb.position;
-        List<Vector3> list = new List<Vector3>();
-        Vector3 vector2 = (initialForce + rb.linearVelocity) / mass;
-        Vector3 vector3 = vector;
-        list.Add(vector3);
+        List<Vector3> points = new List<Vector3>();
+        Vector3 velocity = (initialForce + rb.linearVelocity) / mass;
+        Vector3 position = rb.position;
+        points.Add(position);
 
         for (int i = 0; i < segments - 1; i++)
         {
-            vector2 += Physics.gravity * timeStep;
-            float num2 = 1f - drag * timeStep;
-            if (num2 < 0f)
+            velocity += Physics.gravity * timeStep;
+            float dragFactor = 1f - drag * timeStep;
+            if (dragFactor < 0f)
             {
-                num2 = 0f;
+                dragFactor = 0f;
             }
 
-            vector2 *= num2;
-            vector3 += vector2 * timeStep;
-            list.Add(vector3);
-            if (Physics.Raycast(list[i], (vector3 - list[i]).normalized, out var hitInfo, Vector3.Distance(list[i], vector3)) && hitInfo.collider.tag != "Player")
+            velocity *= dragFactor;
+            position += velocity * timeStep;
+            points.Add(position);
+            if (Physics.Raycast(points[i], (position - points[i]).normalized, out var hitInfo, Vector3.Distance(points[i], position)) && hitInfo.collider.tag != "Player")
             {
                 break;
             }
         }
 
         previousTrajectoryLength = currentTrajectory.Length;
-        currentTrajectory = list.ToArray();
-        lineRenderer.positionCount = list.Count;
+        currentTrajectory = points.ToArray();
+        lineRenderer.positionCount = points.Count;
         lineRenderer.SetPositions(currentTrajectory);
         DrawingTrajectory();
 
@@ -95,7 +94,7 @@ public class TrajectoryPredictor : MonoBehaviour
             GameObject d = AllDots[i];
 
             float point = currentTrajectory.Length / 100f;
-            point = (float)i / point;
+            point = i / point;
             if (point <= 20)
             {
                 d.GetComponent<SpriteRenderer>().color = new Color(0.9339623f, 0.4197723f, 0.1630028f, 1);
@@ -138,7 +137,7 @@ public class TrajectoryPredictor : MonoBehaviour
             GameObject d = AllDots[i];
 
             float point = currentTrajectory.Length / 100f;
-            point = (float)i / point;
+            point = i / point;
             if (point >= 60)
             {
                 d.GetComponent<SpriteRenderer>().color = new Color(0.2f, 0.945098f, 0.5496351f, 1);
@@ -163,7 +162,7 @@ public class TrajectoryPredictor : MonoBehaviour
             GameObject d = AllDots[i];
 
             float point = currentTrajectory.Length / 100f;
-            point = (float)i / point;
+            point = i / point;
             if (point > 20 && point < 60)
             {
                 d.GetComponent<SpriteRenderer>().color = new Color(0.9607843f, 0.9545149f, 0.2235294f, 1);
@@ -188,14 +187,14 @@ public class TrajectoryPredictor : MonoBehaviour
     {
         yield return new WaitForSeconds(timeBeforeFade);
 
-        float asd = 1;
-        while (asd > 0)
+        float alpha = 1;
+        while (alpha > 0)
         {
-            asd -= Time.deltaTime;
-            foreach (var asdasd in AllDots)
+            alpha -= Time.deltaTime;
+            foreach (var dot in AllDots)
             {
-                var spriteRenderer = asdasd.GetComponent<SpriteRenderer>();
-                spriteRenderer.color = new Color(spriteRenderer.color.r, spriteRenderer.color.g, spriteRenderer.color.b, asd);
+                var spriteRenderer = dot.GetComponent<SpriteRenderer>();
+                spriteRenderer.color = new Color(spriteRenderer.color.r, spriteRenderer.color.g, spriteRenderer.color.b, alpha);
             }
             yield return null;
         }
@@ -209,19 +208,19 @@ public class TrajectoryPredictor : MonoBehaviour
         }
 
         int point = 0;
-        float last = Vector3.Distance(position, currentTrajectory[point]);
+        float closest = Vector3.Distance(position, currentTrajectory[point]);
 
         for (int i = 1; i < currentTrajectory.Length; i++)
         {
-            float curLast = Vector3.Distance(position, currentTrajectory[i]);
-            if (curLast < last)
+            float distance = Vector3.Distance(position, currentTrajectory[i]);
+            if (distance < closest)
             {
                 point = i;
-                last = curLast;
+                closest = distance;
             }
         }
 
-        float returnValue = currentTrajectory.Length / 100f;
-        return point / returnValue;
+        float pointsPerPercent = currentTrajectory.Length / 100f;
+        return point / pointsPerPercent;
     }
 }

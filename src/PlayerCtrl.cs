@@ -230,9 +230,8 @@ public class PlayerCtrl : MonoBehaviour
 
     private void RotatePlayer()
     {
-        int num = (int)PlayerDirection;
-        Quaternion pFrom = Quaternion.Euler(new Vector3(0, -90 * num, 0));
-        rb.rotation = Quaternion.Lerp(transform.rotation, pFrom, Time.deltaTime * TurnSpeed);
+        Quaternion targetRotation = Quaternion.Euler(new Vector3(0, -90 * (int)PlayerDirection, 0));
+        rb.rotation = Quaternion.Lerp(transform.rotation, targetRotation, Time.deltaTime * TurnSpeed);
     }
 
     public void LockPlayer(Vector3 target)
@@ -259,9 +258,9 @@ public class PlayerCtrl : MonoBehaviour
             Time.timeScale = .1f;
             result = MainDirection;
             result.z *= (int)PlayerDirection;
-            float asd = Mathf.Sin(_time * Mathf.PI) * 2 + 1;
+            float forceMult = Mathf.Sin(_time * Mathf.PI) * 2 + 1;
             _time += Time.deltaTime;
-            result = result * force * asd;
+            result = result * force * forceMult;
             Trajectory.PredictTrajectory(rb, result);
             yield return null;
         }
